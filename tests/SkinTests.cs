@@ -66,13 +66,13 @@ namespace Lornevia.ScreenManagement.Tests
         public void IconIsDrawnCentredWithItsKeyColourTransparent()
         {
             ISkin icon = Manager.GetIcon("Alarm");
-            Bitmap bitmap = Draw(icon, 1, new Rectangle(0, 0, 20, 20));
+            Bitmap bitmap = Draw(icon, 1, new Rectangle(0, 0, 30, 30));
 
-            AssertPixel(0, 255, 255, bitmap, 8, 8);
             AssertPixel(0, 255, 255, bitmap, 11, 11);
-            AssertPixel(0, 0, 255, bitmap, 7, 7);
-            AssertPixel(0, 0, 255, bitmap, 12, 12);
-            Assert.Equal(new Size(8, 8), icon.SkinSize);
+            AssertPixel(0, 255, 255, bitmap, 18, 18);
+            AssertPixel(0, 0, 255, bitmap, 10, 10);
+            AssertPixel(0, 0, 255, bitmap, 19, 19);
+            Assert.Equal(new Size(16, 16), icon.SkinSize);
         }
 
         [Fact]
