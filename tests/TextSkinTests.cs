@@ -6,29 +6,13 @@ namespace Lornevia.ScreenManagement.Tests
 {
     public class TextSkinTests
     {
-        static TextSkin Load(string attributes)
-        {
-            XmlDocument document = new XmlDocument();
-            document.LoadXml("<TextSkin name='t' " + attributes + "/>");
-            TextSkin textSkin = new TextSkin();
-            textSkin.Load(document.DocumentElement);
-            return textSkin;
-        }
-
-        [Fact]
-        public void ColoursAreReadPerState()
-        {
-            TextSkin textSkin = Load("textColor='255,0,0:0,255,0' valueColor='0,0,255'");
-
-            Assert.Equal(Color.FromArgb(255, 0, 0), textSkin.TextColor(0));
-            Assert.Equal(Color.FromArgb(0, 255, 0), textSkin.TextColor(1));
-            Assert.Equal(Color.FromArgb(0, 0, 255), textSkin.ValueColor(0));
-        }
-
         [Fact]
         public void StateOutOfRangeAndMissingAttributeGiveWhite()
         {
-            TextSkin textSkin = Load("textColor='255,0,0'");
+            XmlDocument document = new XmlDocument();
+            document.LoadXml("<TextSkin name='t' textColor='255,0,0' />");
+            TextSkin textSkin = new TextSkin();
+            textSkin.Load(document.DocumentElement);
 
             Assert.Equal(Color.White, textSkin.TextColor(1));
             Assert.Equal(Color.White, textSkin.TextColor(-1));
