@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using System.IO;
-using System.Linq;
 using Lornevia.CommonAndInterfaces.ManagedInterfaces;
 using Lornevia.ScreenManagement.Host;
 using Xunit;
@@ -19,11 +18,7 @@ namespace Lornevia.ScreenManagement.Tests
 
         SkinManager Start(params string[] args)
         {
-            SkinManager manager = new SkinManager();
-            manager.LoadConfiguration(new CommandLineStorage(args));
-            manager.AcquireServices(new RunContext(_parameterServer));
-            manager.Start();
-            return manager;
+            return Program.Start(args, _parameterServer);
         }
 
         void SelectPalette(object palette)

@@ -13,15 +13,22 @@ namespace Lornevia.ScreenManagement.Host
         public static void Main(string[] args)
         {
             ParameterServer parameterServer = new ParameterServer();
-            SkinManager skinManager = new SkinManager();
-            skinManager.LoadConfiguration(new CommandLineStorage(args));
-            skinManager.AcquireServices(new RunContext(parameterServer));
-            skinManager.Start();
+            SkinManager skinManager = Start(args, parameterServer);
 
             Application.Run(new SkinWindow(skinManager, parameterServer));
 
             skinManager.Stop();
             skinManager.ReleaseServices();
+        }
+
+        /// <summary>Creates the skin manager, configures it, hands it its services and starts it.</summary>
+        public static SkinManager Start(string[] args, ParameterServer parameterServer)
+        {
+            SkinManager skinManager = new SkinManager();
+            skinManager.LoadConfiguration(new CommandLineStorage(args));
+            skinManager.AcquireServices(new RunContext(parameterServer));
+            skinManager.Start();
+            return skinManager;
         }
     }
 
