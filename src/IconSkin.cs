@@ -50,9 +50,9 @@ namespace Lornevia.ScreenManagement
                 name = skinNode.Attributes["name"].InnerText;
                 string bitmapsPath = skinNode.Attributes["bitmap"].InnerText;
                 using (Stream personalityStream = assembly.GetManifestResourceStream(path+bitmapsPath))
+                //open Edges bitmap...
+                using (Bitmap bitmapEdge = new Bitmap(personalityStream))
                 {
-                    //open Edges bitmap...
-                    Bitmap bitmapEdge = new Bitmap(personalityStream);
                     stateCount = Convert.ToInt32(skinNode.Attributes["states"].InnerText);
                     //calculate state width
                     if (stateCount > 1)
@@ -80,7 +80,6 @@ namespace Lornevia.ScreenManagement
 
                     
 
-                    bitmapEdge = null;
                     skinIsOk = true;
                 }
             }
@@ -165,8 +164,10 @@ namespace Lornevia.ScreenManagement
             // Indexes bitmapIcon directly, so an out-of-range state or an unloaded skin throws
             // here instead of being silently ignored as in Draw.
             Bitmap b = new Bitmap(bitmapIcon[state]);
-            Graphics g = Graphics.FromImage(b);
-            Draw(g, state, dstRect);
+            using (Graphics g = Graphics.FromImage(b))
+            {
+                Draw(g, state, dstRect);
+            }
             return b;
         }
 

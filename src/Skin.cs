@@ -79,9 +79,9 @@ namespace Lornevia.ScreenManagement
                 string bitmapsPath = skinNode.Attributes["bitmap"].InnerText;
                 using (Stream personalityStream =
                     assembly.GetManifestResourceStream(path+bitmapsPath))
+                //open Edges bitmap...
+                using (Bitmap bitmapEdge = new Bitmap(personalityStream))
                 {
-                    //open Edges bitmap...
-                    Bitmap bitmapEdge = new Bitmap(personalityStream);
                     // Each state is stateWidth wide plus a one-pixel separator, except the last.
                     // Example: a 299-pixel strip with 3 states gives (299 - 2) / 3 = 99.
                     stateCount = Convert.ToInt32(skinNode.Attributes["states"].InnerText);
@@ -154,7 +154,6 @@ namespace Lornevia.ScreenManagement
                     bitmapLowerLeft = CreateEdgeBitmaps(bitmapEdge, new Rectangle(0, bottom, margin.Left, margin.Bottom));
                     bitmapLowerRight = CreateEdgeBitmaps(bitmapEdge, new Rectangle(right, bottom, margin.Right, margin.Bottom));
 
-                    bitmapEdge = null;
                     skinIsOk = true;
                 }                
             }

@@ -250,6 +250,8 @@ namespace Lornevia.ScreenManagement
                 }
 
                 //Load the skin in dark version. Default
+                _currentSkinName = "FrameDayBlack.xaml";
+                _viewSkinName = "ViewDayBlack.xaml";
                 Load("DayBlack");
 
                 // Subscribed only after the initial "DayBlack" load. Palette changes reported from
@@ -265,6 +267,10 @@ namespace Lornevia.ScreenManagement
         public void ReleaseServices()
         {
             MsgLog.LogDebugMessage("AccessControlManager.ReleaseServices");
+
+            _parameterPalette.ValueChangeEvent -= ParameterPaletteValueChangeEvent;
+            if (_paramSet != null)
+                _paramSet.Unsubscribe();
 
             _configStorage = null;
         }

@@ -69,6 +69,9 @@ namespace Lornevia.CommonAndInterfaces.Interop.Parameter2
     {
         /// <summary>Calls valueChanged with each value that the parameter takes from now on.</summary>
         void Subscribe(string parameterName, string scope, Action<object> valueChanged);
+
+        /// <summary>Stops the calls that Subscribe set up.</summary>
+        void Unsubscribe(string parameterName, Action<object> valueChanged);
     }
 }
 

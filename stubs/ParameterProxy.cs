@@ -58,5 +58,14 @@ namespace Lornevia.CommonAndInterfaces.Utility.Parameter.User
             foreach (ParameterProxy proxy in _proxies)
                 _server.Subscribe(proxy.Name, scope, proxy.OnValueChange);
         }
+
+        /// <summary>Stops what Subscribe started; without a server nothing was started.</summary>
+        public void Unsubscribe()
+        {
+            if (_server == null)
+                return;
+            foreach (ParameterProxy proxy in _proxies)
+                _server.Unsubscribe(proxy.Name, proxy.OnValueChange);
+        }
     }
 }

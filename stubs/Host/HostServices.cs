@@ -60,6 +60,13 @@ namespace Lornevia.ScreenManagement.Host
             valueChanged(GetValue(parameterName));
         }
 
+        public void Unsubscribe(string parameterName, Action<object> valueChanged)
+        {
+            Action<object> subscribers;
+            if (_subscribers.TryGetValue(parameterName, out subscribers))
+                _subscribers[parameterName] = subscribers - valueChanged;
+        }
+
         public object GetValue(string parameterName)
         {
             object value;
@@ -71,7 +78,7 @@ namespace Lornevia.ScreenManagement.Host
         {
             _values[parameterName] = value;
             Action<object> subscribers;
-            if (_subscribers.TryGetValue(parameterName, out subscribers))
+            if (_subscribers.TryGetValue(parameterName, out subscribers) && subscribers != null)
                 subscribers(value);
         }
     }
