@@ -49,9 +49,9 @@ namespace Lornevia.ScreenManagement
             {
                 name = skinNode.Attributes["name"].InnerText;
                 string bitmapsPath = skinNode.Attributes["bitmap"].InnerText;
-                using (Stream personalityStream = assembly.GetManifestResourceStream(path+bitmapsPath))
+                using (Stream bitmapStream = assembly.GetManifestResourceStream(path+bitmapsPath))
                 //open Edges bitmap...
-                using (Bitmap bitmapEdge = new Bitmap(personalityStream))
+                using (Bitmap bitmapEdge = new Bitmap(bitmapStream))
                 {
                     stateCount = Convert.ToInt32(skinNode.Attributes["states"].InnerText);
                     //calculate state width

@@ -77,10 +77,10 @@ namespace Lornevia.ScreenManagement
             {                
                 name = skinNode.Attributes["name"].InnerText;
                 string bitmapsPath = skinNode.Attributes["bitmap"].InnerText;
-                using (Stream personalityStream =
+                using (Stream bitmapStream =
                     assembly.GetManifestResourceStream(path+bitmapsPath))
                 //open Edges bitmap...
-                using (Bitmap bitmapEdge = new Bitmap(personalityStream))
+                using (Bitmap bitmapEdge = new Bitmap(bitmapStream))
                 {
                     // Each state is stateWidth wide plus a one-pixel separator, except the last.
                     // Example: a 299-pixel strip with 3 states gives (299 - 2) / 3 = 99.
