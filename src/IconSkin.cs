@@ -50,8 +50,8 @@ namespace Lornevia.ScreenManagement
                 name = skinNode.Attributes["name"].InnerText;
                 string bitmapsPath = skinNode.Attributes["bitmap"].InnerText;
                 using (Stream bitmapStream = assembly.GetManifestResourceStream(path+bitmapsPath))
-                //open Edges bitmap...
-                using (Bitmap bitmapEdge = new Bitmap(bitmapStream))
+                //open icon strip bitmap...
+                using (Bitmap bitmapStrip = new Bitmap(bitmapStream))
                 {
                     stateCount = Convert.ToInt32(skinNode.Attributes["states"].InnerText);
                     //calculate state width
@@ -59,11 +59,11 @@ namespace Lornevia.ScreenManagement
                     {
                         // Example: a 65-pixel strip with 2 states gives (65 - 1) / 2 = 32 pixels
                         // per icon.
-                        stateWidth = (bitmapEdge.Width - (stateCount - 1)) / stateCount;
+                        stateWidth = (bitmapStrip.Width - (stateCount - 1)) / stateCount;
                     }
                     else
                     {
-                        stateWidth = bitmapEdge.Width;
+                        stateWidth = bitmapStrip.Width;
                     }
 
                     //Get transparenceColor
@@ -75,7 +75,7 @@ namespace Lornevia.ScreenManagement
                     }
 
                     //Create bitmaps
-                    bitmapIcon = CreateBitmaps(bitmapEdge);
+                    bitmapIcon = CreateBitmaps(bitmapStrip);
               
 
                     
@@ -140,13 +140,13 @@ namespace Lornevia.ScreenManagement
             if (bitmapIconToDraw != null)
             {
                 //calculate to ajust x and y
-                Rectangle addingRect = new Rectangle(new Point(0, 0), bitmapIconToDraw.Size);
+                Rectangle iconRect = new Rectangle(new Point(0, 0), bitmapIconToDraw.Size);
                 // Example: a 32-pixel icon in a 100-pixel wide rect at Left 10 is placed at 10 +
                 // 34 = 44.
-                addingRect.X = dstRect.Left + (dstRect.Width - addingRect.Width) / 2;
-                addingRect.Y = dstRect.Top + (dstRect.Height - addingRect.Height) / 2;
+                iconRect.X = dstRect.Left + (dstRect.Width - iconRect.Width) / 2;
+                iconRect.Y = dstRect.Top + (dstRect.Height - iconRect.Height) / 2;
                 //Draw
-                g.DrawImageUnscaled(bitmapIconToDraw, addingRect.Left, addingRect.Top);
+                g.DrawImageUnscaled(bitmapIconToDraw, iconRect.Left, iconRect.Top);
             }
         }
         #endregion
