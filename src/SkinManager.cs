@@ -420,49 +420,49 @@ namespace Lornevia.ScreenManagement
 
             try
             {
-                string palettePath;
+                string skinName;
                 // A value that is not a string becomes null here and falls to the default. Several
                 // palettes share the same files; Dusk and the Night palettes pair the DayBlack
                 // assembly with the Night XAML.
                 switch (args.parameterValue as string)
                 {
                     case "Day Black":
-                        palettePath = "DayBlack";
+                        skinName = "DayBlack";
                         _currentSkinName = "FrameDayBlack.xaml";
                         _viewSkinName = "ViewDayBlack.xaml";
                         break;
                     case "Bright Day":
-                        palettePath = "DayBlack";
+                        skinName = "DayBlack";
                         _currentSkinName = "FrameDayBlack.xaml";
                         _viewSkinName = "ViewDayBlack.xaml";
                         break; 
                     case "Day Blue":
-                        palettePath = "DayBlack";
+                        skinName = "DayBlack";
                         _currentSkinName = "FrameDayBlack.xaml";
                         _viewSkinName = "ViewDayBlack.xaml";
                         break;
                     case "Day White":
-                        palettePath = "DayWhite";
+                        skinName = "DayWhite";
                         _currentSkinName = "FrameDayWhite.xaml";
                         _viewSkinName = "ViewDayWhite.xaml";
                         break;
                     case "Dusk":
-                        palettePath = "DayBlack";
+                        skinName = "DayBlack";
                         _currentSkinName = "FrameNight.xaml";
                         _viewSkinName = "ViewNight.xaml";
                         break;
                     case "Night":
-                        palettePath = "DayBlack";
+                        skinName = "DayBlack";
                         _currentSkinName = "FrameNight.xaml";
                         _viewSkinName = "ViewNight.xaml";
                         break;
                     case "Night Unfiltered":
-                        palettePath = "DayBlack";
+                        skinName = "DayBlack";
                         _currentSkinName = "FrameNight.xaml";
                         _viewSkinName = "ViewNight.xaml";
                         break;
                     default:
-                        palettePath = "DayWhite";
+                        skinName = "DayWhite";
                         _currentSkinName = "FrameDayWhite.xaml";
                         _viewSkinName = "ViewDayWhite.xaml";
                         break;
@@ -479,7 +479,7 @@ namespace Lornevia.ScreenManagement
                 }
 
                 // Must follow the name assignments above, since the WPF loader reads them.
-                Load(palettePath);
+                Load(skinName);
 
             }
             catch (Exception e)
